@@ -12,6 +12,8 @@ namespace Ixlarel.Tests
     public class FlashUpdaterTests : IDisposable
     {
         private static readonly string Plugins;
+        private static readonly string LocalMovie;
+        private static readonly string LocalVersionFile;
         private readonly string served = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         private readonly UpdateServer server;
         private readonly List<FlashLoadArgs> events = new List<FlashLoadArgs>();
@@ -23,6 +25,8 @@ namespace Ixlarel.Tests
         {
             string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             Plugins = Directory.CreateDirectory(Path.Combine(root, "plugins")).FullName;
+            LocalMovie = Path.Combine(Plugins, "IxlarelLoginClass.swf");
+            LocalVersionFile = Path.Combine(Plugins, "board-version.xml");
             Environment.CurrentDirectory = root;
         }
 
@@ -50,7 +54,7 @@ namespace Ixlarel.Tests
             FlashUpdater updater = this.CheckVersion();
 
             Assert.Equal("1.0.0", LocalVersion());
-            Assert.Equal(this.movie, File.ReadAllBytes(Path.Combine(Plugins, "IxlarelLoginClass.swf")));
+            Assert.Equal(this.movie, File.ReadAllBytes(LocalMovie));
             Assert.True(updater.IsUpdated);
             Assert.Equal("LOADING_INIT", this.events[0].arg);
             Assert.Equal("LOAD_COMPLETE", this.events[this.events.Count - 1].arg);
@@ -63,14 +67,14 @@ namespace Ixlarel.Tests
         [Fact]
         public void SameVersionWithTheMovieLoadsNothing()
         {
-            File.WriteAllText(Path.Combine(Plugins, "board-version.xml"), VersionXml("1.0.0", "unused"));
-            File.WriteAllText(Path.Combine(Plugins, "IxlarelLoginClass.swf"), "old");
+            File.WriteAllText(LocalVersionFile, VersionXml("1.0.0", "unused"));
+            File.WriteAllText(LocalMovie, "old");
 
             FlashUpdater updater = this.CheckVersion();
 
             Assert.Equal(new[] { "LOAD_COMPLETE" }, this.events.ConvertAll(e => e.arg));
             Assert.True(updater.IsUpdated);
-            Assert.Equal("old", File.ReadAllText(Path.Combine(Plugins, "IxlarelLoginClass.swf")));
+            Assert.Equal("old", File.ReadAllText(LocalMovie));
         }
 
         [Theory]
@@ -78,16 +82,16 @@ namespace Ixlarel.Tests
         [InlineData("1.0.0", false)]
         public void AnotherVersionOrAMissingMovieIsDownloaded(string localVersion, bool moviePresent)
         {
-            File.WriteAllText(Path.Combine(Plugins, "board-version.xml"), VersionXml(localVersion, "unused"));
+            File.WriteAllText(LocalVersionFile, VersionXml(localVersion, "unused"));
             if (moviePresent)
             {
-                File.WriteAllText(Path.Combine(Plugins, "IxlarelLoginClass.swf"), "old");
+                File.WriteAllText(LocalMovie, "old");
             }
 
             this.CheckVersion();
 
             Assert.Equal("1.0.0", LocalVersion());
-            Assert.Equal(this.movie, File.ReadAllBytes(Path.Combine(Plugins, "IxlarelLoginClass.swf")));
+            Assert.Equal(this.movie, File.ReadAllBytes(LocalMovie));
             Assert.Equal("LOADING_INIT", this.events[0].arg);
         }
 
@@ -126,7 +130,7 @@ namespace Ixlarel.Tests
         private static string LocalVersion()
         {
             XmlDocument document = new XmlDocument();
-            document.Load(Path.Combine(Plugins, "board-version.xml"));
+            document.Load(LocalVersionFile);
             return document.SelectSingleNode("version/versionNum").InnerText;
         }
 
