@@ -328,6 +328,7 @@ namespace Ixlarel.updater
 
         public event FlashLoadEventHandler FlashLoadEvent;
         public bool IsUpdated;
+        private XmlDocument newVersion;
 
         public void CheckVersion()
         {
@@ -361,7 +362,7 @@ namespace Ixlarel.updater
             }
             catch (Exception exception2)
             {
-                document.Save(localUrl);
+                this.newVersion = document;
                 string innerText = document.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
                 string str4 = document.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
                 this.LoadFlashSwf(innerText, str4);
@@ -371,7 +372,7 @@ namespace Ixlarel.updater
             Version version2 = Version.Parse(document.SelectSingleNode("version").SelectSingleNode("versionNum").InnerText);
             if (version != version2)
             {
-                document.Save(localUrl);
+                this.newVersion = document;
                 string str5 = document.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
                 string str6 = document.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
                 this.LoadFlashSwf(str5, str6);
@@ -402,6 +403,14 @@ namespace Ixlarel.updater
 
         private void OnDownLoadComplete(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                File.Delete(Environment.CurrentDirectory + @"\plugins\IxlarelLoginClass.swf");
+            }
+            else if (this.newVersion != null)
+            {
+                this.newVersion.Save(localUrl);
+            }
             this.IsUpdated = true;
             this.FlashLoadEvent(this, new FlashLoadArgs("LOAD_COMPLETE"));
         }

@@ -96,6 +96,20 @@ namespace Ixlarel.Tests
         }
 
         [Fact]
+        public void FailedDownloadKeepsTheOldVersionSoTheNextStartTriesAgain()
+        {
+            File.WriteAllText(LocalVersionFile, VersionXml("0.9.0", "unused"));
+            File.WriteAllText(LocalMovie, "old");
+            File.Delete(Path.Combine(this.served, "board.swf"));
+
+            this.CheckVersion();
+
+            Assert.Equal("LOAD_COMPLETE", this.events[this.events.Count - 1].arg);
+            Assert.Equal("0.9.0", LocalVersion());
+            Assert.False(File.Exists(LocalMovie));
+        }
+
+        [Fact]
         public void ServerNotAnsweringOpensTheProgramAtOnce()
         {
             this.server.Dispose();
