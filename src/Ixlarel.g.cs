@@ -63,6 +63,7 @@ namespace Ixlarel
         public void OnDouleMiddleMode()
         {
             base.Topmost = true;
+            this.screenMode = "SCREEN_DOUBLE_MIDDLE";
             base.Left = 0.0;
             base.Top = 0.0;
             base.Width = this.mainScreen.Bounds.Width + this.subScreen.Bounds.Width;
@@ -74,6 +75,7 @@ namespace Ixlarel
         public void OnDoubleLeftMode()
         {
             base.Topmost = true;
+            this.screenMode = "SCREEN_DOUBLE_LEFT";
             base.Left = 0.0;
             base.Top = 0.0;
             base.Width = this.mainScreen.Bounds.Width + this.subScreen.Bounds.Width;
@@ -85,6 +87,7 @@ namespace Ixlarel
         public void OnDoubleRightMode()
         {
             base.Topmost = true;
+            this.screenMode = "SCREEN_DOUBLE_RIGHT";
             base.Left = 0.0;
             base.Top = 0.0;
             base.Width = this.mainScreen.Bounds.Width + this.subScreen.Bounds.Width;
@@ -165,7 +168,7 @@ namespace Ixlarel
         {
             if (this.shareWindow != null)
             {
-                this.shareWindow.Hide();
+                this.shareWindow.Close();
                 this.shareWindow = null;
             }
         }
