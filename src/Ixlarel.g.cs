@@ -327,7 +327,7 @@ namespace Ixlarel.updater
     internal class FlashUpdater
     {
         public static string localUrl = (Environment.CurrentDirectory + @"\plugins\board-version.xml");
-        public static string sevUrl = "http://updates.example/update/board/board-version.xml";
+        public static string sevUrl = "https://updates.example/update/board/board-version.xml";
 
         public event FlashLoadEventHandler FlashLoadEvent;
         public bool IsUpdated;
