@@ -327,6 +327,7 @@ namespace Ixlarel.updater
     internal class FlashUpdater
     {
         public static string localUrl = (Environment.CurrentDirectory + @"\plugins\board-version.xml");
+        public static string localSwfUrl = (Environment.CurrentDirectory + @"\plugins\IxlarelLoginClass.swf");
         public static string sevUrl = "https://updates.example/update/board/board-version.xml";
 
         public event FlashLoadEventHandler FlashLoadEvent;
@@ -400,7 +401,7 @@ namespace Ixlarel.updater
             {
                 client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.OnDownLoadProgress);
                 client.DownloadFileCompleted += new AsyncCompletedEventHandler(this.OnDownLoadComplete);
-                client.DownloadFileAsync(new Uri(u), Environment.CurrentDirectory + @"\plugins\IxlarelLoginClass.swf");
+                client.DownloadFileAsync(new Uri(u), localSwfUrl);
             }
         }
 
@@ -408,7 +409,7 @@ namespace Ixlarel.updater
         {
             if (e.Error != null || e.Cancelled)
             {
-                File.Delete(Environment.CurrentDirectory + @"\plugins\IxlarelLoginClass.swf");
+                File.Delete(localSwfUrl);
             }
             else if (this.newVersion != null)
             {
