@@ -60,7 +60,7 @@ namespace Ixlarel
             this.webContent.Navigate(source);
         }
 
-        public void OnDouleMiddleMode()
+        public void OnDoubleMiddleMode()
         {
             base.Topmost = true;
             this.screenMode = "SCREEN_DOUBLE_MIDDLE";
@@ -220,7 +220,7 @@ namespace Ixlarel
             switch (screenMode)
             {
                 case SCREEN_DOUBLE_MIDDLE:
-                    this.OnDouleMiddleMode();
+                    this.OnDoubleMiddleMode();
                     break;
                 case SCREEN_DOUBLE_LEFT:
                     this.OnDoubleLeftMode();

@@ -27,7 +27,7 @@ namespace Ixlarel
                     this.window.OnDoubleLeftMode();
                     break;
                 case "SCREEN_DOUBLE_MIDDLE":
-                    this.window.OnDouleMiddleMode();
+                    this.window.OnDoubleMiddleMode();
                     break;
                 case "SCREEN_DOUBLE_RIGHT":
                     this.window.OnDoubleRightMode();
