@@ -1,4 +1,4 @@
-// Stand-in for the board update server that FlashUpdater.sevUrl names, which can't be had here:
+// Stand-in for the board update server that FlashUpdater.serverUrl names, which can't be had here:
 // it serves the files of one folder over HTTP on 127.0.0.1 with HttpListener, for the tests.
 namespace Ixlarel.Stubs
 {

@@ -10,7 +10,7 @@ namespace Ixlarel.updater
     {
         public static string localUrl = (Environment.CurrentDirectory + @"\plugins\board-version.xml");
         public static string localSwfUrl = (Environment.CurrentDirectory + @"\plugins\IxlarelLoginClass.swf");
-        public static string sevUrl = "https://updates.example/update/board/board-version.xml";
+        public static string serverUrl = "https://updates.example/update/board/board-version.xml";
 
         public event FlashLoadEventHandler FlashLoadEvent;
         public bool IsUpdated;
@@ -18,56 +18,56 @@ namespace Ixlarel.updater
 
         public void CheckVersion()
         {
-            bool flag = false;
-            foreach (string str2 in Directory.GetFiles(Environment.CurrentDirectory + @"\plugins\"))
+            bool hasSwf = false;
+            foreach (string file in Directory.GetFiles(Environment.CurrentDirectory + @"\plugins\"))
             {
-                string fileName = Path.GetFileName(str2);
+                string fileName = Path.GetFileName(file);
                 if (fileName == @"IxlarelLoginClass.swf")
                 {
-                    flag = true;
+                    hasSwf = true;
                     break;
                 }
             }
-            XmlDocument document = new XmlDocument();
-            document.XmlResolver = null;
+            XmlDocument serverDocument = new XmlDocument();
+            serverDocument.XmlResolver = null;
             try
             {
-                document.Load(sevUrl);
+                serverDocument.Load(serverUrl);
             }
-            catch (Exception exception)
+            catch (Exception)
             {
                 this.IsUpdated = true;
                 this.FlashLoadEvent(this, new FlashLoadArgs("LOAD_COMPLETE"));
                 return;
             }
-            XmlDocument document2 = new XmlDocument();
-            document2.XmlResolver = null;
+            XmlDocument localDocument = new XmlDocument();
+            localDocument.XmlResolver = null;
             try
             {
-                document2.Load(localUrl);
+                localDocument.Load(localUrl);
             }
-            catch (Exception exception2)
+            catch (Exception)
             {
-                this.newVersion = document;
-                string innerText = document.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
-                string str4 = document.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
-                this.LoadFlashSwf(innerText, str4);
+                this.newVersion = serverDocument;
+                string url = serverDocument.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
+                string tip = serverDocument.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
+                this.LoadFlashSwf(url, tip);
                 return;
             }
-            Version version = Version.Parse(document2.SelectSingleNode("version").SelectSingleNode("versionNum").InnerText);
-            Version version2 = Version.Parse(document.SelectSingleNode("version").SelectSingleNode("versionNum").InnerText);
-            if (version != version2)
+            Version localVersion = Version.Parse(localDocument.SelectSingleNode("version").SelectSingleNode("versionNum").InnerText);
+            Version serverVersion = Version.Parse(serverDocument.SelectSingleNode("version").SelectSingleNode("versionNum").InnerText);
+            if (localVersion != serverVersion)
             {
-                this.newVersion = document;
-                string str5 = document.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
-                string str6 = document.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
-                this.LoadFlashSwf(str5, str6);
+                this.newVersion = serverDocument;
+                string url = serverDocument.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
+                string tip = serverDocument.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
+                this.LoadFlashSwf(url, tip);
             }
-            else if (!flag)
+            else if (!hasSwf)
             {
-                string str7 = document.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
-                string text = document.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
-                this.LoadFlashSwf(str7, text);
+                string url = serverDocument.SelectSingleNode("version").SelectSingleNode("versionUrl").InnerText;
+                string tip = serverDocument.SelectSingleNode("version").SelectSingleNode("updataTip").InnerText;
+                this.LoadFlashSwf(url, tip);
             }
             else
             {
@@ -76,14 +76,14 @@ namespace Ixlarel.updater
             }
         }
 
-        private void LoadFlashSwf(string u, string tip)
+        private void LoadFlashSwf(string url, string tip)
         {
             this.FlashLoadEvent(this, new FlashLoadArgs("LOADING_INIT"));
             using (WebClient client = new WebClient())
             {
                 client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(this.OnDownLoadProgress);
                 client.DownloadFileCompleted += new AsyncCompletedEventHandler(this.OnDownLoadComplete);
-                client.DownloadFileAsync(new Uri(u), localSwfUrl);
+                client.DownloadFileAsync(new Uri(url), localSwfUrl);
             }
         }
 

@@ -125,7 +125,7 @@ namespace Ixlarel.Tests
         // The download's events come in order, as on MainWindow's dispatcher.
         private FlashUpdater CheckVersion()
         {
-            FlashUpdater.sevUrl = this.server.Url + "board-version.xml";
+            FlashUpdater.serverUrl = this.server.Url + "board-version.xml";
             FlashUpdater updater = new FlashUpdater();
             updater.FlashLoadEvent += (sender, e) =>
             {
