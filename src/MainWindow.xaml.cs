@@ -257,13 +257,13 @@ namespace Ixlarel
 
         private void webContent_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
-            string param = this.mainScreen.Bounds.Width + "*" + this.mainScreen.Bounds.Height;
-            string str2 = null;
+            string mainSize = this.mainScreen.Bounds.Width + "*" + this.mainScreen.Bounds.Height;
+            string subSize = null;
             if (this.subScreen != null)
             {
-                str2 = this.subScreen.Bounds.Width + "*" + this.subScreen.Bounds.Height;
+                subSize = this.subScreen.Bounds.Width + "*" + this.subScreen.Bounds.Height;
             }
-            this.webContent.InvokeScript("setScreenParams", new object[] { param, str2 });
+            this.webContent.InvokeScript("setScreenParams", new object[] { mainSize, subSize });
         }
     }
 }
